@@ -167,9 +167,8 @@ public class Game
     controls.lastLevel = n == 15;
     controls.mainCamera = mainCamera;
     controls.parkingScript = parking;
-    add<Image>("btn_transmission", "controlButton").sprite = sprite("forward");
-    GameObject.Find("btn_transmission").AddComponent<Button>();
-    foreach (var name in new[] { "btn_gas", "btn_brake", "btn_pause" }) add<Button>(name, "controlButton");
+    foreach (var name in new[] { "btn_transmission", "btn_gas", "btn_brake", "btn_pause" }) add<Button>(name, "controlButton");
+    GameObject.Find("btn_transmission").AddComponent<Image>().sprite = sprite("forward");
 
     parking.nextLevelName = n == 15 ? "mainMenu" : "level" + (n + 1);
     parking.controllerGui = controls;

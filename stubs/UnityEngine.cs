@@ -389,7 +389,7 @@ namespace UnityEngine
       scene.ForEach(g => g.destroyed = true);
       scene.Clear();
       Time.timeSinceLevelLoad = 0;
-      PlayerLoop.say("scene " + sceneName + " loaded");
+      say("scene " + sceneName + " loaded");
       layingOut = true;
       layout(sceneName);
       layingOut = false;
