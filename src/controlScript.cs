@@ -214,14 +214,14 @@ public class controlScript : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Calls made while one is already waiting are dropped. Time scale is flipped rather than set,
-	/// so pause and resume pair up: each finished call freezes or unfreezes the game.
+	/// Calls made while one is already waiting are dropped. When the wait ends, time freezes if the
+	/// sound is still paused and runs otherwise, so a resume dropped during a pause's wait holds.
 	/// </summary>
 	IEnumerator  waitTime ( float time  ,  bool failed  ,  bool finished  ){ 
 		if(!isPause){
 			isPause = true;
 			yield return new WaitForSeconds(time);
-			if(Time.timeScale > 0)Time.timeScale = 0;
+			if(AudioListener.pause)Time.timeScale = 0;
 			else Time.timeScale = 1;
 			
 			if(failed){

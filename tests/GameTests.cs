@@ -223,13 +223,11 @@ public class GameTests
   }
 
   [Fact]
-  public void pauseDropsAResumeWhileItWaits()
+  public void resumeWhilePauseWaitsKeepsTimeRunning()
   {
     openLevel(1);
-    play("tap pauseBtn", "tap pauseResumeBtn", "wait 0.5");
+    play("tap pauseBtn", "wait 0.2", "tap pauseResumeBtn", "wait 2");
     Assert.Equal(1, Time.timeScale);
-    play("wait 0.6");
-    Assert.Equal(0, Time.timeScale);
   }
 
   [Fact]
