@@ -19,9 +19,6 @@ public class eventHandlerMain : MonoBehaviour {
 		// below.
 		musicOnBtn = musicBtn.sprite;
 		AudioListener.pause = false;
-		musicBtn = GameObject.Find("btn_music").GetComponent<Image>();
-		musicOnBtn = musicBtn.sprite;
-		AudioListener.pause = false;
 
 		if(GameVars.disableMusic){
 			this.GetComponent<AudioSource>().mute = true;
