@@ -15,7 +15,7 @@ public class controlScript : MonoBehaviour {
 	public GameObject hudHolder;
 
 	private bool reverse;
-	private bool isPause;
+	private bool isWaiting;
 
 	private Image transmissionControl;
 	private Sprite forwardControl;
@@ -182,7 +182,7 @@ public class controlScript : MonoBehaviour {
 
 			if(GameVars.isLoggedIn){
 				// Reports the stored best time, not this run's time.
-				Social.ReportScore((long)PlayerPrefs.GetInt(SceneManager.GetActiveScene().name+"_time"),leaderBoardID,OnSubmitScore);
+				Social.ReportScore(PlayerPrefs.GetInt(SceneManager.GetActiveScene().name+"_time"),leaderBoardID,OnSubmitScore);
 
 				if(SceneManager.GetActiveScene().name=="level1")Social.ReportProgress("ACHIEVEMENT_ID_LEVEL1",100f,OnSubmitAchievement);
 				else if(SceneManager.GetActiveScene().name=="level3")Social.ReportProgress("ACHIEVEMENT_ID_LEVEL3",100f,OnSubmitAchievement);
@@ -218,8 +218,8 @@ public class controlScript : MonoBehaviour {
 	/// sound is still paused and runs otherwise, so a resume dropped during a pause's wait holds.
 	/// </summary>
 	IEnumerator  waitTime ( float time  ,  bool failed  ,  bool finished  ){ 
-		if(!isPause){
-			isPause = true;
+		if(!isWaiting){
+			isWaiting = true;
 			yield return new WaitForSeconds(time);
 			if(AudioListener.pause)Time.timeScale = 0;
 			else Time.timeScale = 1;
@@ -247,7 +247,7 @@ public class controlScript : MonoBehaviour {
 					oneTimeDisplay = true;
 				}
 			}
-			isPause = false;
+			isWaiting = false;
 			      
 		}
 	}
